@@ -22,7 +22,7 @@ namespace Shared
         /// it may point at a field without focus.
         /// </summary>
         public static EditText Instance;
-        private uint textColor;
+        private uint textColor = 0xFFFFFFFF;
         /// <summary>
         /// 字体大小
         /// </summary>
@@ -303,8 +303,7 @@ namespace Shared
             public IosTextField(View view)
             {
                 this._view = view;
-                // Text starts white. The textColor field is not set here, so TextColor reads 0
-                // until it is assigned.
+                // Text starts white, as EditText's textColor field does.
                 this.TextColor = UIColor.White;
                 // The field is its own delegate, so the exported textFieldShouldReturn: below is
                 // called.

@@ -58,9 +58,8 @@ namespace Shared
 				green *= 255;
 				blue *= 255;
 				alpha *= 255;
-				// Packs red into the top byte and alpha into the lowest, so opaque white gives
-				// 0xFFFFFFFF.
-				return (uint)(red * 256 * 256 * 256 + green * 256 * 256 + blue * 256 + alpha);
+				// Packs AARRGGBB, as the setter reads it, so 0xFF336699 reads back as set.
+				return (uint)(alpha * 256 * 256 * 256 + red * 256 * 256 + green * 256 + blue);
 			}
 			set {
 				// Reads AARRGGBB: 0xFF336699 is opaque with red 0x33, green 0x66 and blue 0x99.

@@ -5,6 +5,7 @@ using System.Threading;
 using CoreGraphics;
 using MediaPlayer;
 using Shared;
+using SkiaSharp;
 using UIKit;
 using Xunit;
 
@@ -42,6 +43,32 @@ public static class App
     }
 
     public static void Touch(View view, UITouchPhase phase, float x, float y) => view.RealView.Touch(phase, new CGPoint(x, y));
+
+    public static T Attach<T>(T view) where T : View
+    {
+        Application.MainPage.AddChidren(view);
+        return view;
+    }
+
+    /// <summary>Writes a picture of one colour into the app bundle's folder and gives its name there.</summary>
+    public static string WriteImage(string name, int width, int height, SKColor color, SKEncodedImageFormat format = SKEncodedImageFormat.Png)
+    {
+        using (var bitmap = new SKBitmap(width, height))
+        {
+            bitmap.Erase(color);
+            using (var data = bitmap.Encode(format, 90))
+                File.WriteAllBytes(Path.Combine(AppContext.BaseDirectory, name), data.ToArray());
+        }
+        return name;
+    }
+
+    /// <summary>A colour as 0xAARRGGBB.</summary>
+    public static uint Argb(UIColor color)
+    {
+        color.GetRGBA(out var r, out var g, out var b, out var a);
+        uint at(nfloat c) => (uint)Math.Round((double)c * 255);
+        return at(a) << 24 | at(r) << 16 | at(g) << 8 | at(b);
+    }
 }
 
 /// <summary>Each test starts from the launched app with an empty main page.</summary>
