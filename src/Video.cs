@@ -1,3 +1,4 @@
+using AVFoundation;
 using Foundation;
 using UIKit;
 
@@ -6,6 +7,8 @@ namespace Shared
 	public class Video : View
 	{
 		string url;
+
+		AVPlayer player;
 
 		UIView playUIView {
 			get {
@@ -22,9 +25,20 @@ namespace Shared
 			// A fixed 1024×1024 frame until Width and Height are applied.
 			playUIView.Frame=new CoreGraphics.CGRect (0, 0, 1024, 1024);
 		}
+		/// <summary>
+		/// Makes a player for URL, shown through a player layer on the view's layer.
+		/// </summary>
 		public void init(){
+			player = AVPlayer.FromUrl (NSUrl.FromString (url));
+			var playerLayer = AVPlayerLayer.FromPlayer (player);
+			playerLayer.Frame = playUIView.Bounds;
+			playUIView.Layer.AddSublayer (playerLayer);
 		}
 		public void Start(){
+			if (player == null) {
+				init ();
+			}
+			player.Play ();
 		}
 		public string URL {
 			get {
@@ -37,7 +51,9 @@ namespace Shared
 		}
 
 		public void Stop(){
-
+			if (player != null) {
+				player.Pause ();
+			}
 		}
 
 	}
