@@ -109,9 +109,8 @@ namespace Shared
 			}
 			set {
 				backgroundImagePath = value;
-				// The path is always stored, but with a nonzero Radius the image is not loaded
-				// here.
-				if (!IsCanRefresh || Radius != 0)
+				// The path is always stored; the image loads once the group can refresh.
+				if (!IsCanRefresh)
 					return;
 				backgroundImage.Image = UIImage.FromFile (Shared.IO.FileUtils.GetImageFilePath (backgroundImagePath));
 			}

@@ -158,7 +158,8 @@ namespace CoreGraphics
 
         public CGImage WithImageInRect(CGRect rect)
         {
-            var area = SKRectI.Round(rect.ToSKRect());
+            // As Core Graphics does, the rect is widened to whole pixels.
+            var area = SKRectI.Ceiling(rect.ToSKRect(), true);
             area.Intersect(new SKRectI(0, 0, Bitmap.Width, Bitmap.Height));
             var cropped = new SKBitmap(area.Width, area.Height);
             using (var canvas = new SKCanvas(cropped))

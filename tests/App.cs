@@ -62,6 +62,17 @@ public static class App
         return name;
     }
 
+    /// <summary>A pixel of an image, read back through a Core Graphics bitmap context (row 0 at the top).</summary>
+    public static SKColor Pixel(CGImage image, int x, int y)
+    {
+        int width = (int)image.Width, height = (int)image.Height;
+        var data = new byte[width * height * 4];
+        using (var context = new CGBitmapContext(data, width, height, 8, width * 4, CGColorSpace.CreateDeviceRGB(), CGBitmapFlags.PremultipliedLast | CGBitmapFlags.ByteOrder32Big))
+            context.DrawImage(new CGRect(0, 0, width, height), image);
+        var i = (y * width + x) * 4;
+        return new SKColor(data[i], data[i + 1], data[i + 2], data[i + 3]);
+    }
+
     /// <summary>A colour as 0xAARRGGBB.</summary>
     public static uint Argb(UIColor color)
     {
