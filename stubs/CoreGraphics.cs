@@ -103,8 +103,6 @@ namespace CoreGraphics
             first.c * second.a + first.d * second.c, first.c * second.b + first.d * second.d,
             first.tx * second.a + first.ty * second.c + second.tx, first.tx * second.b + first.ty * second.d + second.ty);
 
-        public bool IsIdentity => a == 1 && b == 0 && c == 0 && d == 1 && tx == 0 && ty == 0;
-
         public CGPoint TransformPoint(CGPoint point) => new CGPoint((nfloat)(a * (double)point.X + c * (double)point.Y + tx), (nfloat)(b * (double)point.X + d * (double)point.Y + ty));
 
         internal SKMatrix ToSKMatrix() => new SKMatrix((float)a, (float)c, (float)tx, (float)b, (float)d, (float)ty, 0, 0, 1);

@@ -38,11 +38,6 @@ namespace Foundation
 
         public virtual string Description => ToString();
 
-        // There is one thread for UI work here: main-thread work runs at once.
-        public void InvokeOnMainThread(Action action) => action();
-
-        public void BeginInvokeOnMainThread(Action action) => action();
-
         public void Dispose()
         {
             Dispose(true);
@@ -85,12 +80,6 @@ namespace Foundation
 
     public class NSError : NSObject
     {
-        public NSError(string description)
-        {
-            LocalizedDescription = description;
-        }
-
-        public string LocalizedDescription { get; }
     }
 
     public class NSData : NSObject
@@ -129,9 +118,9 @@ namespace Foundation
                 error = null;
                 return true;
             }
-            catch (Exception e)
+            catch
             {
-                error = new NSError(e.Message);
+                error = new NSError();
                 return false;
             }
         }

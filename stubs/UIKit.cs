@@ -33,14 +33,11 @@ namespace UIKit
         readonly CGPoint location;
 
         /// <summary>Host's part: a finger on view at location, in the view's own coordinates.</summary>
-        public UITouch(UIView view, CGPoint location, UITouchPhase phase)
+        public UITouch(UIView view, CGPoint location)
         {
             this.view = view;
             this.location = location;
-            Phase = phase;
         }
-
-        public UITouchPhase Phase { get; }
 
         public CGPoint LocationInView(UIView inView) => view.ConvertPointToView(location, inView);
     }
@@ -253,7 +250,7 @@ namespace UIKit
         /// <summary>Host's part: a finger on this view at point (its own coordinates) in the given phase.</summary>
         public void Touch(UITouchPhase phase, CGPoint point)
         {
-            var touches = new NSSet(new UITouch(this, point, phase));
+            var touches = new NSSet(new UITouch(this, point));
             switch (phase)
             {
                 case UITouchPhase.Began: TouchesBegan(touches, new UIEvent()); break;
@@ -376,7 +373,6 @@ namespace UIKit
     public enum UIControlEvent : ulong
     {
         TouchUpInside = 1 << 6,
-        ValueChanged = 1 << 12,
         EditingDidBegin = 1 << 16,
         EditingChanged = 1 << 17,
         EditingDidEnd = 1 << 18,
@@ -413,7 +409,6 @@ namespace UIKit
         public UIControlContentHorizontalAlignment HorizontalAlignment { get; set; }
 
         public event EventHandler TouchUpInside;
-        public event EventHandler ValueChanged;
         public event EventHandler EditingDidBegin;
         public event EventHandler EditingChanged;
         public event EventHandler EditingDidEnd;
@@ -421,7 +416,6 @@ namespace UIKit
         public void SendActionForControlEvents(UIControlEvent events)
         {
             if (events.HasFlag(UIControlEvent.TouchUpInside)) TouchUpInside?.Invoke(this, EventArgs.Empty);
-            if (events.HasFlag(UIControlEvent.ValueChanged)) ValueChanged?.Invoke(this, EventArgs.Empty);
             if (events.HasFlag(UIControlEvent.EditingDidBegin)) EditingDidBegin?.Invoke(this, EventArgs.Empty);
             if (events.HasFlag(UIControlEvent.EditingChanged)) EditingChanged?.Invoke(this, EventArgs.Empty);
             if (events.HasFlag(UIControlEvent.EditingDidEnd)) EditingDidEnd?.Invoke(this, EventArgs.Empty);

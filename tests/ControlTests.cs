@@ -200,6 +200,7 @@ public class ControlTests : AppTest
         Assert.Same(overlay, Application.RootFrameLayout.Subviews.Last());
         Assert.Equal("Please wait....", loading.Text);
         Assert.True(loading.CurStatus);
+        Assert.True(((UIActivityIndicatorView)overlay.Subviews[0].Subviews[0]).IsAnimating);
         loading.Start("Saving");
         loading.LodingBackgroundColor = 0x80FF0000;
         Assert.Equal("Saving", loading.Text);
