@@ -138,8 +138,8 @@ public class ViewTests : AppTest
         var quarter = view.RealView.Transform.TransformPoint(new CGPoint(1, 0));
         Assert.Equal(0, (double)quarter.X, 6);
         Assert.Equal(1, (double)quarter.Y, 6);
-        System.Threading.Thread.Sleep(4300);
-        Assert.Equal(-1, (double)view.RealView.Transform.TransformPoint(new CGPoint(1, 0)).X, 6);
+        System.Threading.Thread.Sleep(3500);
+        Assert.True(App.WaitFor(() => System.Math.Abs((double)view.RealView.Transform.TransformPoint(new CGPoint(1, 0)).X + 1) < 1e-6));
         view.RemoveFromParent();
     }
 }
