@@ -239,8 +239,6 @@ namespace Foundation
         public static NSDate Now => new NSDate(DateTime.UtcNow);
 
         public static explicit operator NSDate(DateTime dt) => new NSDate(dt);
-
-        public static explicit operator DateTime(NSDate d) => d.Value;
     }
 
     [Flags]

@@ -215,7 +215,11 @@ namespace UIKit
             return new CGPoint(inWindow.X - origin.X, inWindow.Y - origin.Y);
         }
 
-        public CGRect ConvertRectToView(CGRect rect, UIView view) => new CGRect(ConvertPointToView(rect.Location, view).X, ConvertPointToView(rect.Location, view).Y, rect.Width, rect.Height);
+        public CGRect ConvertRectToView(CGRect rect, UIView view)
+        {
+            rect.Location = ConvertPointToView(rect.Location, view);
+            return rect;
+        }
 
         public virtual bool PointInside(CGPoint point, UIEvent uievent) => Bounds.Contains(point);
 
