@@ -211,14 +211,15 @@ namespace Shared
 
 				var context = UIGraphics.GetCurrentContext ();
 
-				// The context is flipped before the orientation transform because Core Graphics
-				// draws bottom-up. Left and Right flip horizontally and shift by height instead.
+				// The context is flipped by the canvas height before the orientation transform
+				// because Core Graphics draws bottom-up. Left and Right flip horizontally and shift
+				// by height instead.
 				if ((orient == UIImageOrientation.Right) || (orient == UIImageOrientation.Left)) {
 					context.ScaleCTM (-scaleRatio, scaleRatio);
 					context.TranslateCTM (-height, 0);
 				} else {
 					context.ScaleCTM (scaleRatio, -scaleRatio);
-					context.TranslateCTM (0, -height);
+					context.TranslateCTM (0, -bounds.Height);
 				}
 				context.ConcatCTM (transform);
 

@@ -259,12 +259,12 @@ namespace Shared
             // With no subviews, ContentSize keeps its previous value.
             if (iosUIScrolView.Subviews.Length == 0)
                 return;
-            // Each subview is placed at the right edge of the one before it; the first keeps its
-            // own X. Three 320-wide pages sit at 0, 320 and 640.
-            for (int i = 1; i < iosUIScrolView.Subviews.Length; i++)
+            // The first subview is placed at X 0 and each other at the right edge of the one
+            // before it. Three 320-wide pages sit at 0, 320 and 640.
+            for (int i = 0; i < iosUIScrolView.Subviews.Length; i++)
             {
                 var rect = iosUIScrolView.Subviews[i].Frame;
-                rect.X = iosUIScrolView.Subviews[i - 1].Frame.Right;
+                rect.X = i == 0 ? 0 : iosUIScrolView.Subviews[i - 1].Frame.Right;
                 iosUIScrolView.Subviews[i].Frame = rect;
             }
             // The content width ends at the last subview's right edge, 960 in the three-page

@@ -197,9 +197,10 @@ namespace Shared
 		{
 			get
 			{
-				// Read back from the thumb position, not from the stored field. Y 0 gives Max and
-				// Y validHeight gives 0. For example, Max 100, validHeight 200 and Y 50 give 75.
-				return (int)(Max*(validHeight-btnThum.Frame.Y)/validHeight);
+				// Read back from the thumb position, not from the stored field, rounded to the
+				// nearest whole value. Y 0 gives Max and Y validHeight gives 0. For example, Max 100,
+				// validHeight 200 and Y 50 give 75.
+				return Convert.ToInt32(Max*(validHeight-btnThum.Frame.Y)/validHeight);
 			}
 
 			set

@@ -133,6 +133,8 @@ public class ControlTests : AppTest
         var fill = bar.RealView.Subviews[1];
         Assert.Equal(new CGRect(18, 150, 24, 24), thumb.Frame);
         Assert.Equal(25, bar.Progress);
+        bar.Progress = 7;
+        Assert.Equal(7, bar.Progress);
         var changes = new List<int>();
         bar.ProgressChanged += (sender, value) => changes.Add(value);
 

@@ -92,9 +92,18 @@ public class ImageTests : AppTest
         using (var saved = SKBitmap.Decode(paths[1]))
             Assert.Equal(new SKSizeI(178, 100), saved.Info.Size);
 
+        Camera.SelectPicture(paths.Add, "mirrored.jpg");
+        presentedPicker().Pick(photo(400, 160, UIImageOrientation.LeftMirrored));
+        using (var saved = SKBitmap.Decode(paths[2]))
+        {
+            Assert.Equal(new SKSizeI(160, 90), saved.Info.Size);
+            Assert.True(saved.GetPixel(40, 20).Red > 200 && saved.GetPixel(40, 20).Blue < 50);
+            Assert.True(saved.GetPixel(120, 20).Blue > 200 && saved.GetPixel(40, 70).Blue > 200);
+        }
+
         Camera.SelectPicture(paths.Add, "cancel.jpg");
         presentedPicker().Cancel();
-        Assert.Null(paths[2]);
+        Assert.Null(paths[3]);
         Assert.Null(BaseViewController.Instance.PresentedViewController);
     }
 

@@ -104,6 +104,11 @@ public class LayoutTests : AppTest
         Assert.Equal(new[] { 2, 0, 1 }, changes);
         Assert.Equal(new[] { 0, 375 }, scroll.Subviews.Select(v => (int)v.Frame.X));
         Assert.Equal(375, scroll.ContentOffset.X);
+
+        pages.AddChidren(new FrameLayout());
+        pages.Remove(pages.GetChildren(0));
+        Assert.Equal(new[] { 0, 375 }, scroll.Subviews.Select(v => (int)v.Frame.X));
+        Assert.Equal(375, scroll.ContentOffset.X);
     }
 
     [Fact]
