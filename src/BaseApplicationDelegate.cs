@@ -144,12 +144,11 @@ namespace Shared
 
         public override void RegisteredForRemoteNotifications(UIApplication application, NSData deviceToken)
         {
-            string DeviceTokenStr = deviceToken.Description;
+            // The token's bytes in lower-case hex, e.g. "<ab12 cd34>" gives "ab12cd34", whatever form
+            // the system's description takes.
+            string DeviceTokenStr = BitConverter.ToString(deviceToken.ToArray()).Replace("-", "").ToLowerInvariant();
             if (!string.IsNullOrWhiteSpace(DeviceTokenStr))
             {
-                // Strips the angle brackets and spaces from the description, e.g. "<ab12 cd34>"
-                // becomes "ab12cd34".
-                DeviceTokenStr = DeviceTokenStr.Trim('<').Trim('>').Replace(" ", "");
                 Console.WriteLine(string.Format("DeviceToken:{0}", DeviceTokenStr));
             }
 

@@ -192,6 +192,7 @@ namespace Shared
                             var g = (byte)((BackgroundColor >> 8) & 0xFF);
                             var b = (byte)((BackgroundColor >> 0) & 0xFF);
                             iosButton.BackgroundColor = UIColor.FromRGBA(r, g, b, a);
+                            iosButton.SetBackgroundImage(null, UIControlState.Normal);
                         }
                         else
                         {

@@ -16,6 +16,7 @@ namespace Shared
 		private static readonly UIImagePickerController _picker;
 		private static Action<string> _callback;
 		private static string _fileName;
+		private static UIPopoverController _popover;
 
 		static Camera ()
 		{
@@ -50,11 +51,11 @@ namespace Shared
 			_picker.SourceType = UIImagePickerControllerSourceType.PhotoLibrary;
 			if (UIDevice.CurrentDevice.UserInterfaceIdiom == UIUserInterfaceIdiom.Pad) {
 				// On iPad the library picker is shown as a popover that is queued on the main
-				// queue, with a fixed anchor rectangle.
+				// queue, with a fixed anchor rectangle. It is kept until picking ends dismisses it.
 				NSOperationQueue.MainQueue.AddOperation (new Action (() => {
 					_picker.ModalTransitionStyle = UIModalTransitionStyle.CoverVertical;
-					var popover = new UIPopoverController (_picker) { PopoverContentSize = Application.RootFrameLayout.Frame.Size };
-					popover.PresentFromRect (new CGRect (95, 235, 300, 300), Application.RootFrameLayout, UIPopoverArrowDirection.Down | UIPopoverArrowDirection.Left, true);
+					_popover = new UIPopoverController (_picker) { PopoverContentSize = Application.RootFrameLayout.Frame.Size };
+					_popover.PresentFromRect (new CGRect (95, 235, 300, 300), Application.RootFrameLayout, UIPopoverArrowDirection.Down | UIPopoverArrowDirection.Left, true);
 				}));
 			} else {
 				currentVC.PresentModalViewController (_picker, true);
@@ -96,6 +97,7 @@ namespace Shared
 			public override void FinishedPickingMedia (UIImagePickerController picker, NSDictionary info)
 			{
 				picker.DismissModalViewController (true);
+				_popover?.Dismiss (true);
 				var image = info.ValueForKey (new NSString ("UIImagePickerControllerOriginalImage")) as UIImage;
 				// Redraws the image upright first, so the crop below works in displayed pixel
 				// coordinates.
@@ -138,6 +140,7 @@ namespace Shared
 			public override void Canceled (UIImagePickerController picker)
 			{
 				picker.DismissModalViewController (true);
+				_popover?.Dismiss (true);
 				// Cancelling reports null to the callback.
 				_callback.Invoke (null);
 			}

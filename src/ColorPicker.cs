@@ -111,7 +111,7 @@ namespace Shared
 							context.SetBlendMode (CGBlendMode.Copy);
 							// Shifts the image so the chosen pixel lands on the single bitmap
 							// pixel. The y offset accounts for Core Graphics' bottom-left origin.
-							context.TranslateCTM (-x, (nfloat)(y - Image.Size.Height));
+							context.TranslateCTM (-x, (nfloat)(y + 1 - Image.Size.Height));
 							context.DrawImage (new CGRect (0, 0, Image.Size.Width, Image.Size.Height), cgImage);
 							var red = (pixelData [0]) / 255f;
 							var green = (pixelData [1]) / 255f;

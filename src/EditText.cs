@@ -106,7 +106,7 @@ namespace Shared
                 var r = (byte)((placeholderTextColor >> 16) & 0xFF);
                 var g = (byte)((placeholderTextColor >> 8) & 0xFF);
                 var b = (byte)((placeholderTextColor >> 0) & 0xFF);
-                iosUITextView.SetValueForKeyPath(UIColor.FromRGBA(r, g, b, a), new NSString("_placeholderLabel.textColor"));
+                iosUITextView.AttributedPlaceholder = new NSAttributedString(iosUITextView.Placeholder ?? "", new UIStringAttributes { ForegroundColor = UIColor.FromRGBA(r, g, b, a) });
             }
         }
         /// <summary>
@@ -226,6 +226,7 @@ namespace Shared
                         var g = (byte)((BackgroundColor >> 8) & 0xFF);
                         var b = (byte)((BackgroundColor >> 0) & 0xFF);
                         iosUITextView.BackgroundColor = UIColor.FromRGBA(r, g, b, a);
+                        iosUITextView.Background = null;
                     }
                     else
                     {

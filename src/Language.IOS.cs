@@ -71,7 +71,7 @@ namespace Shared
         }
 
         /// <summary>
-        /// The search starts after the "[CurrentLanguage]" header. Each line is "id=text", so
+        /// The search runs from the "[CurrentLanguage]" header to the next one. Each line is "id=text", so
         /// "12=Save" returns "Save" for id 12 and never matches id 1. A miss returns an empty
         /// string.
         /// </summary>
@@ -83,6 +83,10 @@ namespace Shared
                 var line = currentStringList[i];
                 if (bFlag)
                 {
+                    if (line.StartsWith("[") && line.EndsWith("]"))
+                    {
+                        break;
+                    }
                     if (line.Contains("=") && line.StartsWith(id.ToString() + "="))
                     {
                         return line.Substring(id.ToString().Length + 1);

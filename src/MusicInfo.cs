@@ -41,8 +41,8 @@ namespace Shared
         public object Tag;
 
         /// <summary>
-        /// Filled on a background task after authorization, so it can be empty or still growing
-        /// when read.
+        /// Filled after authorization by a background task that adds each track on the main thread,
+        /// so it can be empty or still growing when read.
         /// </summary>
         public static List<MusicInfo> MusicInfoList
         {
@@ -148,7 +148,7 @@ namespace Shared
                 // Items without an asset URL get an empty ID and are left out.
                 if (!string.IsNullOrEmpty(musicInfo.ID))
                 {
-                    MusicInfoList.Add(musicInfo);
+                    Application.RunOnMainThread(() => MusicInfoList.Add(musicInfo));
                 }
 
             }

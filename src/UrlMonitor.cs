@@ -21,6 +21,8 @@ namespace Shared
 
 		public bool isStarted;
 
+		object currentLoop;
+
 		public string URL;
 
 		public string UserName="";
@@ -29,16 +31,17 @@ namespace Shared
 		public void Start ()
 		{
 			// A second Start while running does nothing. After Stop, the loop ends at its next
-			// check.
+			// check, also when Start has begun a new loop since.
 			if (isStarted)
 				return;
 			isStarted = true;
+			var loop = currentLoop = new object ();
 			Task.Run (() => {
-				while (isStarted) {
+				while (isStarted && currentLoop == loop) {
 					Thread.Sleep (100);
 					// Download and decode failures are ignored, and polling continues.
 					try {
-						var webClient = new System.Net.WebClient ();
+						using var webClient = new System.Net.WebClient ();
 						webClient.Headers.Add("Accept-Encoding","gzip, deflate");
 						// Credentials are sent as HTTP Basic on every request, as base64 of
 						// "user:password" in ASCII.

@@ -19,6 +19,10 @@ namespace Shared
             get
             {
                 SystemConfiguration.CaptiveNetwork.TryGetSupportedInterfaces(out string[] array);
+                if (array == null)
+                {
+                    return null;
+                }
 
                 foreach (var arr in array)
                 {
@@ -51,7 +55,9 @@ static DateTime dateTime;
             currentAction = action;
             WiimuSmartlink.SharedInstance.StartProvision(SSID, password, obj =>
            {
-               if (action != null)
+               // The answer and the time-out each take the action out first, so only one of them
+               // reaches it.
+               if (action != null && Interlocked.CompareExchange(ref currentAction, null, action) == action)
                {
                    action(obj);
                Stop();
@@ -74,9 +80,10 @@ static DateTime dateTime;
                     if (sec >= 30)
                     {
                         Stop();
-                        if (currentAction != null)
+                        var action = Interlocked.Exchange(ref currentAction, null);
+                        if (action != null)
                         {
-                            currentAction("TimeOut");
+                            action("TimeOut");
                         }
                     }
                 }

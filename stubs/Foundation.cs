@@ -22,19 +22,7 @@ namespace Foundation
 
     public class NSObject : IDisposable
     {
-        // Key-value coding: a value set under a key path is kept and read back under it.
-        readonly Dictionary<string, NSObject> keyValues = new Dictionary<string, NSObject>();
-
-        public virtual NSObject ValueForKey(NSString key)
-        {
-            keyValues.TryGetValue(key.ToString(), out var value);
-            return value;
-        }
-
-        public void SetValueForKeyPath(NSObject value, NSString keyPath)
-        {
-            keyValues[keyPath.ToString()] = value;
-        }
+        public virtual NSObject ValueForKey(NSString key) => null;
 
         public virtual string Description => ToString();
 
@@ -125,21 +113,39 @@ namespace Foundation
             }
         }
 
-        /// <summary>Hex in groups of four bytes between angle brackets, e.g. "&lt;ab12cd34 ef56&gt;".</summary>
+        /// <summary>
+        /// Hex in groups of four bytes between angle brackets, e.g. "&lt;ab12cd34 ef56&gt;"; from system
+        /// version 13 on, "{length = 6, bytes = 0xab12cd34 ef56}".
+        /// </summary>
         public override string Description
         {
             get
             {
-                var text = new StringBuilder("<");
+                var current = int.Parse(UIKit.UIDevice.CurrentDevice.SystemVersion.Split('.')[0]) >= 13;
+                var text = new StringBuilder(current ? $"{{length = {bytes.Length}, bytes = 0x" : "<");
                 for (int i = 0; i < bytes.Length; i++)
                 {
                     if (i > 0 && i % 4 == 0)
                         text.Append(' ');
                     text.Append(bytes[i].ToString("x2"));
                 }
-                return text.Append('>').ToString();
+                return text.Append(current ? '}' : '>').ToString();
             }
         }
+    }
+
+    public class NSAttributedString : NSObject
+    {
+        public NSAttributedString(string str, UIKit.UIStringAttributes attributes)
+        {
+            Value = str;
+            Attributes = attributes;
+        }
+
+        public string Value { get; }
+
+        /// <summary>Host's part: the attributes the text is drawn with.</summary>
+        public UIKit.UIStringAttributes Attributes { get; }
     }
 
     public class NSUrl : NSObject

@@ -16,10 +16,13 @@ namespace SystemConfiguration
 
         public static NSString NetworkInfoKeySSID { get; } = new NSString("SSID");
 
+        /// <summary>Host's part: the Wi-Fi interfaces; null where they cannot be queried (a simulator, no permission).</summary>
+        public static string[] SupportedInterfaces { get; set; } = { "en0" };
+
         public static StatusCode TryGetSupportedInterfaces(out string[] supportedInterfaces)
         {
-            supportedInterfaces = new[] { "en0" };
-            return StatusCode.OK;
+            supportedInterfaces = SupportedInterfaces;
+            return supportedInterfaces == null ? StatusCode.NoKey : StatusCode.OK;
         }
 
         public static StatusCode TryCopyCurrentNetworkInfo(string interfaceName, out NSDictionary currentNetworkDictionary)

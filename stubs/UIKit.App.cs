@@ -282,5 +282,11 @@ namespace UIKit
         public CGSize PopoverContentSize { get; set; }
 
         public void PresentFromRect(CGRect rect, UIView view, UIPopoverArrowDirection arrowDirections, bool animated) => Presented = this;
+
+        public void Dismiss(bool animated)
+        {
+            if (Presented == this)
+                Presented = null;
+        }
     }
 }

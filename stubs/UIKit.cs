@@ -533,6 +533,11 @@ namespace UIKit
         public void SetBackgroundImage(UIImage image, UIControlState state) => backgroundImages[state] = image;
     }
 
+    public class UIStringAttributes
+    {
+        public UIColor ForegroundColor { get; set; }
+    }
+
     public interface IUITextFieldDelegate
     {
     }
@@ -541,6 +546,7 @@ namespace UIKit
     {
         public string Text { get; set; } = "";
         public string Placeholder { get; set; }
+        public NSAttributedString AttributedPlaceholder { get; set; }
         public bool SecureTextEntry { get; set; }
         public UIColor TextColor { get; set; } = UIColor.Black;
         public UIFont Font { get; set; } = UIFont.SystemFontOfSize(17);

@@ -39,6 +39,9 @@ public class ControlTests : AppTest
         Assert.Equal(6, native.BackgroundImageForState(UIControlState.Normal).Size.Width);
         button.IsSelected = true;
         Assert.Equal(4, native.BackgroundImageForState(UIControlState.Normal).Size.Width);
+        button.UnSelectedImagePath = null;
+        button.IsSelected = false;
+        Assert.Null(native.BackgroundImageForState(UIControlState.Normal));
 
         button.FontName = "Courier";
         button.Enable = false;
@@ -84,7 +87,12 @@ public class ControlTests : AppTest
         edit.IsSelected = true;
         Assert.Equal(0xFF010203u, App.Argb(field.TextColor));
         Assert.Equal(0xFF00FF00u, App.Argb(field.BackgroundColor));
-        Assert.Equal(0xFF808080u, App.Argb((UIColor)field.ValueForKey(new NSString("_placeholderLabel.textColor"))));
+        Assert.Equal(0xFF808080u, App.Argb(field.AttributedPlaceholder.Attributes.ForegroundColor));
+        edit.SelectedImagePath = App.WriteImage("field.png", 4, 2, SKColors.Red);
+        edit.IsSelected = true;
+        Assert.NotNull(field.Background);
+        edit.IsSelected = false;
+        Assert.Null(field.Background);
         Assert.True(field.SecureTextEntry);
         Assert.Equal("name", field.Placeholder);
     }

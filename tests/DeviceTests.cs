@@ -39,10 +39,19 @@ public class DeviceTests : AppTest
         var tokens = new List<string>();
         BaseApplicationDelegate.DeviceTokenAction = tokens.Add;
         var token = NSData.FromArray(new byte[] { 0xab, 0x12, 0xcd, 0x34, 0xef, 0x56 });
-        Assert.Equal("<ab12cd34 ef56>", token.Description);
         App.Shell.Delegate.RegisteredForRemoteNotifications(App.Shell, token);
         Assert.Equal(new[] { "ab12cd34ef56" }, tokens);
         Assert.Equal("ab12cd34ef56", NSUserDefaults.StandardUserDefaults.StringForKey("PushDeviceToken"));
+        UIDevice.CurrentDevice.SystemVersion = "13.0";
+        try
+        {
+            App.Shell.Delegate.RegisteredForRemoteNotifications(App.Shell, NSData.FromArray(new byte[] { 0x01, 0xfe }));
+        }
+        finally
+        {
+            UIDevice.CurrentDevice.SystemVersion = "12.4";
+        }
+        Assert.Equal("01fe", tokens.Last());
     }
 
     [Fact]
@@ -77,6 +86,16 @@ public class DeviceTests : AppTest
         Assert.Null(WiimuUPnP.SSID);
         WiimuUPnP.Start("secret", answers.Add);
         Assert.False(WiimuSmartlink.SharedInstance.IsProvisioning);
+        CaptiveNetwork.SSID = "Home";
+        CaptiveNetwork.SupportedInterfaces = null;
+        try
+        {
+            Assert.Null(WiimuUPnP.SSID);
+        }
+        finally
+        {
+            CaptiveNetwork.SupportedInterfaces = new[] { "en0" };
+        }
 
         CaptiveNetwork.SSID = "Home";
         Assert.Equal("Home", WiimuUPnP.SSID);

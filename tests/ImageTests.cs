@@ -146,6 +146,7 @@ public class ImageTests : AppTest
         var picker = Assert.IsType<UIImagePickerController>(UIPopoverController.Presented.ContentViewController);
         picker.Cancel();
         Assert.Null(path);
+        Assert.Null(UIPopoverController.Presented);
     }
 
     [Fact]
