@@ -92,12 +92,12 @@ namespace Shared
             backUIView.Center = _UIViewCenter;
             this.AddSubview(backUIView);
 
-            var _UIActivityIndicatorViewFrame = activitySpinner.Center;
-            _UIActivityIndicatorViewFrame.X = backUIView.Frame.Width / 2;
+            var _UIActivityIndicatorViewCenter = activitySpinner.Center;
+            _UIActivityIndicatorViewCenter.X = backUIView.Frame.Width / 2;
             // The spinner sits 11 points above the box's middle, which leaves room for the label
             // below it.
-            _UIActivityIndicatorViewFrame.Y = (backUIView.Frame.Height - 22) / 2;
-            activitySpinner.Center = _UIActivityIndicatorViewFrame;
+            _UIActivityIndicatorViewCenter.Y = (backUIView.Frame.Height - 22) / 2;
+            activitySpinner.Center = _UIActivityIndicatorViewCenter;
             backUIView.AddSubview(activitySpinner);
             activitySpinner.BackgroundColor = UIColor.Clear;
 

@@ -114,8 +114,8 @@ namespace Shared
                 var str = currentStringList[i].Trim();
                 if (str.StartsWith("[") && str.EndsWith("]"))
                 {
-                    var array = str.Substring(1, str.Length-2);
-                    list.Add(array);
+                    var name = str.Substring(1, str.Length-2);
+                    list.Add(name);
                 }
             }
             return list.ToArray();

@@ -74,13 +74,11 @@ namespace Shared
 				_lineColor = value;
 				if (!IsCanRefresh)
 					return;
-				// Byte 2 feeds the red channel and byte 0 the blue one, whatever the local names
-				// say.
-				var b = (byte)((_lineColor / 256 / 256) % 256);
+				var r = (byte)((_lineColor / 256 / 256) % 256);
 				var g = (byte)((_lineColor / 256) % 256);
-				var r = (byte)(_lineColor % 256);
+				var b = (byte)(_lineColor % 256);
 				var a = (byte)((_lineColor / 256 / 256 / 256) % 256);
-				lineUIView.BackgroundColor = UIColor.FromRGBA (b, g, r, a);
+				lineUIView.BackgroundColor = UIColor.FromRGBA (r, g, b, a);
 			}
 		}
 

@@ -51,7 +51,7 @@ namespace Shared
 						// The image view is updated only on the main thread.
 						Application.RunOnMainThread (() => {
 							try {
-								(uiView as UIImageView).Image = imimage (uiImage);
+								(uiView as UIImageView).Image = rotateImage (uiImage);
 							} catch {
 							}
 						});
@@ -71,7 +71,7 @@ namespace Shared
 		/// On iPad the frame is returned unchanged. Otherwise it is rotated by 3π/2 into a canvas
 		/// with width and height swapped, so 640x480 becomes 480x640.
 		/// </summary>
-		private UIImage imimage (UIImage image)
+		private UIImage rotateImage (UIImage image)
 		{
 			if (Application.IsPad) {
 				return image;
