@@ -162,7 +162,7 @@ namespace Shared
 				nfloat scaleRatio = 1;
 				nfloat boundHeight;
 				var orient = aImage.Orientation;
-				nfloat PI = 3.1415927f;
+				nfloat PI = MathF.PI;
 				switch (orient) {
 				case UIImageOrientation.Up:
 					transform = CGAffineTransform.MakeIdentity ();

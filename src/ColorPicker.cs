@@ -103,7 +103,7 @@ namespace Shared
 					using (var colorSpace = CGColorSpace.CreateDeviceRGB ()) {
 						var bytesPerPixel = 4;
 						var bitsPerComponent = 8;
-						var pixelData = new byte[4];
+						var pixelData = new byte[bytesPerPixel];
 						// A 1x1 RGBA bitmap. Premultiplied alpha means partly transparent pixels
 						// come back darkened.
 						using (var context = new CGBitmapContext (pixelData, 1, 1, bitsPerComponent, bytesPerPixel, colorSpace, CGBitmapFlags.PremultipliedLast | CGBitmapFlags.ByteOrder32Big)) {

@@ -138,8 +138,7 @@ namespace Shared
 			// An image view is attached only if its tag is int.MinValue; any other image view is
 			// dropped without notice.
 			if (view.GetType () == typeof(UIImageView)) {
-				var tmp = view.Tag;
-				if (tmp != int.MinValue) {
+				if (view.Tag != int.MinValue) {
 					return;
 				}
 			}
