@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace Foundation
 {
@@ -23,8 +22,6 @@ namespace Foundation
     public class NSObject : IDisposable
     {
         public virtual NSObject ValueForKey(NSString key) => null;
-
-        public virtual string Description => ToString();
 
         public void Dispose()
         {
@@ -110,26 +107,6 @@ namespace Foundation
             {
                 error = new NSError();
                 return false;
-            }
-        }
-
-        /// <summary>
-        /// Hex in groups of four bytes between angle brackets, e.g. "&lt;ab12cd34 ef56&gt;"; from system
-        /// version 13 on, "{length = 6, bytes = 0xab12cd34 ef56}".
-        /// </summary>
-        public override string Description
-        {
-            get
-            {
-                var current = int.Parse(UIKit.UIDevice.CurrentDevice.SystemVersion.Split('.')[0]) >= 13;
-                var text = new StringBuilder(current ? $"{{length = {bytes.Length}, bytes = 0x" : "<");
-                for (int i = 0; i < bytes.Length; i++)
-                {
-                    if (i > 0 && i % 4 == 0)
-                        text.Append(' ');
-                    text.Append(bytes[i].ToString("x2"));
-                }
-                return text.Append(current ? '}' : '>').ToString();
             }
         }
     }

@@ -42,15 +42,7 @@ public class DeviceTests : AppTest
         App.Shell.Delegate.RegisteredForRemoteNotifications(App.Shell, token);
         Assert.Equal(new[] { "ab12cd34ef56" }, tokens);
         Assert.Equal("ab12cd34ef56", NSUserDefaults.StandardUserDefaults.StringForKey("PushDeviceToken"));
-        UIDevice.CurrentDevice.SystemVersion = "13.0";
-        try
-        {
-            App.Shell.Delegate.RegisteredForRemoteNotifications(App.Shell, NSData.FromArray(new byte[] { 0x01, 0xfe }));
-        }
-        finally
-        {
-            UIDevice.CurrentDevice.SystemVersion = "12.4";
-        }
+        App.Shell.Delegate.RegisteredForRemoteNotifications(App.Shell, NSData.FromArray(new byte[] { 0x01, 0xfe }));
         Assert.Equal("01fe", tokens.Last());
     }
 
