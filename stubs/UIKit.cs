@@ -323,12 +323,12 @@ namespace UIKit
 
     public class UIGestureRecognizer : NSObject
     {
-        readonly Action action;
+        readonly Action<UIGestureRecognizer> action;
         CGPoint location;
 
-        protected UIGestureRecognizer(Func<UIGestureRecognizer, Action> action)
+        protected UIGestureRecognizer(Action<UIGestureRecognizer> action)
         {
-            this.action = action(this);
+            this.action = action;
         }
 
         public UIView View { get; internal set; }
@@ -342,14 +342,14 @@ namespace UIKit
         {
             State = state;
             location = point;
-            action();
+            action(this);
         }
     }
 
     public class UILongPressGestureRecognizer : UIGestureRecognizer
     {
         public UILongPressGestureRecognizer(Action<UILongPressGestureRecognizer> action)
-            : base(recognizer => () => action((UILongPressGestureRecognizer)recognizer))
+            : base(recognizer => action((UILongPressGestureRecognizer)recognizer))
         {
         }
 
@@ -359,7 +359,7 @@ namespace UIKit
     public class UITapGestureRecognizer : UIGestureRecognizer
     {
         public UITapGestureRecognizer(Action action)
-            : base(recognizer => action)
+            : base(recognizer => action())
         {
         }
     }
